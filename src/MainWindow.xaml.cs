@@ -60,6 +60,12 @@ namespace PageDump
                 lblVectorDataUDecimal.Text = "没有数据";
             }
 
+            // A cancelled dialog leaves the window as it was while no file is open.
+            if (!adapter.IsOpen)
+            {
+                return;
+            }
+
             Title = "页面内容浏览器 - " + adapter.FilePath;
             // Slots from the previous file are dropped so they cannot be read against the new
             // file.
